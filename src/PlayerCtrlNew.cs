@@ -229,6 +229,8 @@ public class PlayerCtrlNew : MonoBehaviour {
 	void FixedUpdate () {
 		Rigidbody2D rb = this.transform.GetComponent<Rigidbody2D>();
 		gsCtrl.Speed = rb.velocity.magnitude;
+		RaycastHit2D tHit = Physics2D.Raycast(this.transform.position, Vector2.down, Mathf.Infinity, 1 << this.TerLayerNum);
+		if(tHit.collider != null) this.TerrainDistSet(tHit.distance);
 
         Vector2 vdir = rb.velocity.normalized;
 		float svel = rb.velocity.sqrMagnitude;

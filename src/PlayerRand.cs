@@ -317,6 +317,8 @@ public class PlayerRand : MonoBehaviour
 
 		gsCtrl.Speed = r2d.velocity.magnitude;
 		Vector2 nor = r2d.velocity.normalized;
+		RaycastHit2D tHit = Physics2D.Raycast(this.transform.position, Vector2.down, Mathf.Infinity, 1 << TerLayerNum);
+		if(tHit.collider != null) TerrainDistSet(tHit.distance);
 		float powerF = r2d.velocity.sqrMagnitude;
 
 
