@@ -1064,6 +1064,7 @@ public class UIController : MonoBehaviour {
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.NOTREACHABLE)	// noconnect
 				{
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_NETWORK;
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.MAINTENANCE)		// maintenance
@@ -2511,10 +2512,8 @@ public class UIController : MonoBehaviour {
 				int spNum = (int)(System.Math.Pow ((System.Math.Ceiling ((float)calcCount / 5.0f)), 2));
 
 				int dispScore = 0;
-				// The capped gold score shown here is 9999, while the total added 9999 ×
-				// CoinGRate.
 				if (gsc.CoinG >= LimitCoinMax && LimitParameterMax) {
-					dispScore = 9999;
+					dispScore = (9999 * CoinGRate);
 				} else {
 					dispScore = gsc.CoinG * CoinGRate;
 				}
