@@ -395,6 +395,8 @@ public class RankingController : MonoBehaviour {
 			user_name.text 	= "データがありません";
 			user_score.text = string.Empty;
 			ranking_sprite.enabled = false;
+			list_make_flag = false;
+			Handheld.StopActivityIndicator();
 		}
 	}
 

@@ -261,6 +261,7 @@ public class RegistUserNameController : MonoBehaviour
 	}
 	/* メンテナンスパネル表示 */
 	public void OpenErrorBackPanel() {
+		error_back_panel.SetActive(true);
 		user_name_regist.SetActive(true);
 		stage_panel.SetActive(false);
 
