@@ -13,6 +13,14 @@ public class TopMenuController : MonoBehaviour {
 		instance = this;
 	}
 
+	// A registered user (OnSubmit reloads the menu) sees the footer and the stamina.
+	void Start () {
+		if (PlayerPrefs.GetString ("user_id", string.Empty) != string.Empty) {
+			ShowFooter ();
+			UserStaminaController.instance.GetStamina ();
+		}
+	}
+
 	public void ShowFooter () {
 		footer.SetActive (true);
 	}
