@@ -107,11 +107,12 @@ namespace UnityEngine
 					foreach (Collider2D s in statics) PushOut(b, c, s);
 
 			var now = new HashSet<(Collider2D, Collider2D)>();
+			Rigidbody2D[] rb = all.Select(c => c.attachedRigidbody).ToArray();
+			var box = all.Select(c => c.Box()).ToArray();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++) {
 					Collider2D a = all[i], c = all[j];
-					Rigidbody2D ra = a.attachedRigidbody, rc = c.attachedRigidbody;
-					if ((ra == null && rc == null) || ra == rc || !Overlap(a, c)) continue;
+					if ((rb[i] is null && rb[j] is null) || ReferenceEquals(rb[i], rb[j]) || !Overlap(box[i], box[j])) continue;
 					now.Add((a, c));
 					Contact(a, c, touching.Contains((a, c)) ? "Stay" : "Enter");
 				}
@@ -120,10 +121,10 @@ namespace UnityEngine
 			touching = now;
 		}
 
-		static bool Overlap(Collider2D a, Collider2D b)
+		static bool Overlap((Vector2 c, Vector2 h) a, (Vector2 c, Vector2 h) b)
 		{
-			var (ca, ha) = a.Box();
-			var (cb, hb) = b.Box();
+			var (ca, ha) = a;
+			var (cb, hb) = b;
 			return Math.Abs(ca.x - cb.x) < ha.x + hb.x + Touch && Math.Abs(ca.y - cb.y) < ha.y + hb.y + Touch;
 		}
 
@@ -137,6 +138,7 @@ namespace UnityEngine
 				float dir = cm.y >= cs.y ? 1 : -1;
 				body.transform.position += new Vector3(0, py * dir, 0);
 				if (body.velocity.y * dir < 0) body.velocity.y = 0;
+				if (dir > 0) body.angularVelocity *= 0.8f;	// the ground's friction slows a spin
 			} else {
 				float dir = cm.x >= cs.x ? 1 : -1;
 				body.transform.position += new Vector3(px * dir, 0, 0);
