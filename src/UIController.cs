@@ -2096,6 +2096,7 @@ public class UIController : MonoBehaviour {
 				// Story score is BasePoint minus whole seconds times TimeRate. 1 min 35 s gives
 				// 50000 - 95 × 100 = 40500.
 				CP4_FP = BasePoint - ((ts [0] * 60 + ts [1]) * TimeRate);		// final point
+				if (CP4_FP < 0) CP4_FP = 0;		// as on screen
 				CP4_TP2 = (CP4_FP + CP4_TP + CP4_LF * LifeRate + jumpScoreFloorFlg);	// total
 				// Coins earned are the total divided by GetCoinRate and floored.
 				CP4_GP = (int)System.Math.Floor ((float)CP4_TP2 / (float)GetCoinRate);
