@@ -17,6 +17,7 @@ public abstract class World : IDisposable
 		Engine.Output = output.WriteLine;
 		Debug.isDebugBuild = false;
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		typeof(UIController).GetNestedType("UserData", System.Reflection.BindingFlags.NonPublic).GetField("Id").SetValue(null, null);
 	}
 
 	public void Dispose()
