@@ -83,6 +83,7 @@ public static class Host
 		case "hold": Hold(w[1], int.Parse(w[2])); break;
 		case "type": Find(w[1])?.GetComponent<InputField>()?.Let(f => f.text = w.Length > 2 ? w[2] : ""); break;
 		case "pause": Engine.SendToAll("OnApplicationPause", true); break;
+		case "network": Application.internetReachability = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
 		case "show": Console.Write(Show()); break;
 		case "quit": return false;
 		default: Console.WriteLine("unknown command: " + line); break;
