@@ -139,7 +139,7 @@ public static class Host
 		var o = new StringWriter();
 		o.WriteLine("--- " + Application.loadedLevelName + " (frame " + Time.frameCount + ")");
 		foreach (GameObject g in seen)
-			if (g.GetComponent<Text>() is Text t && t.text != "" && t.color.a > 0) o.WriteLine("text " + Path(g) + ": " + t.text.Replace("\n", " / "));
+			if (g.GetComponent<Text>() is Text t && t.text != "") o.WriteLine("text " + Path(g) + ": " + t.text.Replace("\n", " / "));
 			else if (g.GetComponent<Slider>() is Slider b) o.WriteLine("bar " + Path(g) + ": " + b.value.ToString("0.00"));
 		string open = string.Join(", ", seen.Where(g => g.name.Contains("panel", StringComparison.OrdinalIgnoreCase) || g.name.Contains("Dialog") || g.name.Contains("view")).Select(g => g.name));
 		o.WriteLine("open: " + open);
