@@ -33,6 +33,22 @@ public static class Host
 		return g;
 	}
 
+	/// <summary>The sound player, with a blank clip named after each cue; it persists across loads, so it is made only when none is left.</summary>
+	public static void SoundPlayer()
+	{
+		SoundManager sm = GameObject.Find("SoundManager")?.GetComponent<SoundManager>();
+		if (sm == null) {
+			sm = Obj("SoundManager").AddComponent<SoundManager>();
+			UnityEngine.Object.DontDestroyOnLoad(sm.gameObject);
+		}
+		if (sm.seClips == null || sm.seClips.Length == 0) {
+			sm.seClips = Clips<SOUNDNUMBER>();
+			sm.bgmClips = Clips<SoundBGM.BGM>();
+		}
+	}
+
+	static AudioClip[] Clips<E>() where E : struct, Enum => Enum.GetNames<E>().Select(n => new AudioClip(n)).ToArray();
+
 	public static T Add<T>(GameObject g) where T : Component, new() => g.AddComponent<T>();
 
 	public static Text Label(string name, GameObject parent, string text = "")
@@ -81,7 +97,10 @@ public static class Host
 		case "tilt": Input.acceleration = new Vector3(float.Parse(w[1]), 0, 0); break;
 		case "click": Click(w[1]); break;
 		case "hold": Hold(w[1], int.Parse(w[2])); break;
-		case "type": Find(w[1])?.GetComponent<InputField>()?.Let(f => f.text = w.Length > 2 ? w[2] : ""); break;
+		case "type":
+			InputField field = Find(w[1])?.GetComponent<InputField>();
+			if (field != null) field.text = w.Length > 2 ? w[2] : "";
+			break;
 		case "pause": Engine.SendToAll("OnApplicationPause", true); break;
 		case "network": Application.internetReachability = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
 		case "show": Console.Write(Show()); break;
@@ -90,8 +109,6 @@ public static class Host
 		}
 		return !Application.quit;
 	}
-
-	static void Let<T>(this T t, Action<T> a) { if (t != null) a(t); }
 
 	static GameObject Find(string name)
 	{

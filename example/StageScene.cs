@@ -101,15 +101,7 @@ public static class StageScene
 	static void Common()
 	{
 		gsc = Host.Obj("GameSystemController", Host.Obj("GS")).AddComponent<GameSystemController>();
-		var sm = GameObject.Find("SoundManager")?.GetComponent<SoundManager>();
-		if (sm == null) {
-			sm = Host.Obj("SoundManager").AddComponent<SoundManager>();
-			UnityEngine.Object.DontDestroyOnLoad(sm.gameObject);
-		}
-		if (sm.seClips == null || sm.seClips.Length == 0) {
-			sm.seClips = Array.ConvertAll(Enum.GetNames(typeof(SOUNDNUMBER)), n => new AudioClip(n));
-			sm.bgmClips = Array.ConvertAll(Enum.GetNames(typeof(SoundBGM.BGM)), n => new AudioClip(n));
-		}
+		Host.SoundPlayer();
 
 		// Resting on the ground at y 0: the centre 0.4 up. One solid box only: a second (trigger) box on the
 		// Player-tagged object would count each coin, item and hit twice when both boxes enter in one step.

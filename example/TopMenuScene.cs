@@ -9,12 +9,7 @@ public static class TopMenuScene
 {
 	public static void Build()
 	{
-		// The sound player persists across loads (SoundManager.Instance keeps it): made only when none is left.
-		if (GameObject.Find("SoundManager") == null) {
-			SoundManager sm = Add<SoundManager>(Obj("SoundManager"));
-			sm.seClips = Clips<SOUNDNUMBER>();
-			sm.bgmClips = Clips<SoundBGM.BGM>();
-		}
+		SoundPlayer();
 		// The controllers sit on objects that stay active: their coroutines and instances live there.
 		// The stamina's HttpConnector starts (and sets itself up) before TopMenuController asks it.
 		GameObject stamina = Obj("UserStamina");
@@ -116,6 +111,4 @@ public static class TopMenuScene
 	static void Link(string name, GameObject parent) => Img(name, parent).gameObject.AddComponent<LoadURL>();
 
 	static Sprite[] Sprites(params string[] names) => names.Select(n => new Sprite(n)).ToArray();
-
-	static AudioClip[] Clips<E>() where E : struct, Enum => Enum.GetNames<E>().Select(n => new AudioClip(n)).ToArray();
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = FrameTime;
 			Time.realtimeSinceStartup += FrameTime;
 			float dt = FrameTime * Time.timeScale;
 			Time.deltaTime = dt;
@@ -112,7 +111,7 @@ namespace UnityEngine
 
 		static void Start(MonoBehaviour m)
 		{
-			if (Call(m, "Start", null) is IEnumerator routine) StartCoroutine(m, routine, null);
+			if (Call(m, "Start", null) is IEnumerator routine) StartCoroutine(m, routine);
 		}
 
 		internal static void AwakeTree(GameObject g)
@@ -147,9 +146,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { owner = owner, method = method };
+			var co = new Coroutine { owner = owner };
 			if (routine == null) { co.done = true; return co; }
 			co.stack.Push(routine);
 			Advance(co);

@@ -80,7 +80,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed);
-		public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
 		/// <summary>This object or its active children, depth first.</summary>
 		public T GetComponentInChildren<T>()
 		{
@@ -162,22 +161,17 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal object waiting;
 		internal bool done, graceUsed;
-		internal string method;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-		public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, null), methodName);
-		public void StopCoroutine(string methodName) => Engine.coroutines.Where(c => c.owner == this && c.method == methodName).ToList().ForEach(c => c.done = true);
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+		public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, null));
 		public void StopCoroutine(IEnumerator routine) => Engine.coroutines.Where(c => c.stack.Contains(routine)).ToList().ForEach(c => c.done = true);
-		public void StopAllCoroutines() => Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true);
 		/// <summary>Calls the method after the given seconds of scaled time.</summary>
 		public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
-		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
 		public static void print(object message) => Debug.Log(message);
 	}
 
@@ -204,8 +198,6 @@ namespace UnityEngine
 			if (gameObject.activeInHierarchy && Engine.awakeDone) Engine.AwakeTree(gameObject);
 		}
 		public Transform root => parentT == null ? this : parentT.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 		/// <summary>A child by name or "a/b" path, active or not.</summary>
 		public Transform Find(string path)

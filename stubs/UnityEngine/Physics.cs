@@ -61,7 +61,6 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; internal set; }
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
 	}
 
 	public struct RaycastHit2D
@@ -69,7 +68,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Vector2 point;
 		public float distance;
-		public Transform transform => collider?.transform;
 	}
 
 	public static class LayerMask
@@ -240,15 +238,13 @@ namespace UnityEngine
 		public AudioClip(string name) { this.name = name; }
 	}
 
-	/// <summary>No sound device: records and prints the clip it is asked to play.</summary>
+	/// <summary>No sound device: prints the clip it is asked to play.</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public bool loop;
-		public AudioClip lastPlayed;
-		public void Play() { lastPlayed = clip; Engine.Output("[sound] " + clip?.name + (loop ? " (loop)" : "")); }
-		public void PlayOneShot(AudioClip c) { lastPlayed = c; Engine.Output("[sound] " + c?.name); }
-		public void Stop() { }
+		public void Play() { Engine.Output("[sound] " + clip?.name + (loop ? " (loop)" : "")); }
+		public void PlayOneShot(AudioClip c) { Engine.Output("[sound] " + c?.name); }
 	}
 
 	public class Sprite : Object
