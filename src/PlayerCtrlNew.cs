@@ -354,7 +354,7 @@ public class PlayerCtrlNew : MonoBehaviour {
 				float resecVal	= REVTIME_MAX - this.revTime;
 				// Shows the seconds left in the flip as "s.cc", e.g. 1.25 seconds left gives
 				// "1.25".
-				string resec = string.Format("{0:0}.{1:00}",Mathf.Floor(resecVal),(resecVal % 1) *100);
+				string resec = string.Format("{0:0}.{1:00}",Mathf.Floor(resecVal),Mathf.Floor((resecVal % 1) *100));
 
 				gsCtrl.ReStartCount = resec;
 
@@ -464,6 +464,7 @@ public class PlayerCtrlNew : MonoBehaviour {
 		case jmpSW.WAIT:
 		        if(JmpButton){
 		        	jumpFlg = true;
+		        	jumpKeyInputTime = jumpKeyInputTimeMAX;
 		        	jumpSw = jmpSW.ONE;
 		        }
             break;

@@ -199,8 +199,10 @@ public class PlayerRand : MonoBehaviour
 				CountTime = 0f;
 				gsCtrl.state = GameSystemController.State.PLAYING;
 				
-				// Distance tracking is reset only here, when play begins.
+				// Distance tracking is reset only here, when play begins; so is the idle time, which
+				// FixedUpdate counted through the countdown.
 				flyingInit();
+				standingTime = 0f;
 				
 				gsw = gameSW.Loop;
 			}
@@ -474,7 +476,7 @@ public class PlayerRand : MonoBehaviour
             {
                 float cuntDown = REVTIME_MAX - revTime;
                 // For example, 1.25 s remaining shows as "1.25".
-                string count = string.Format("{0:0}.{1:00}", Mathf.Floor(cuntDown), (cuntDown % 1) * 100);
+                string count = string.Format("{0:0}.{1:00}", Mathf.Floor(cuntDown), Mathf.Floor((cuntDown % 1) * 100));
                 gsCtrl.ReStartCount = count;
 
                 //プレイヤーの裏返ってる時間を足していく
@@ -598,6 +600,7 @@ public class PlayerRand : MonoBehaviour
 		case jmpSW.WAIT:
 			if(JmpButton){
 				jumpFlg = true;
+				jumpKeyInputTime = jumpKeyInputTimeMAX;
 				jumpSw = jmpSW.ONE;
 			}		
 			break;

@@ -6,6 +6,7 @@ using UnityEngine;
 public class RtriCheck : MonoBehaviour {
     public bool colFlg;
     public float colTime;
+    private float stayTime;	// the physics step whose stay was counted
     public GameObject gameobjTop;
 
     PlayerRand PCNew;
@@ -50,7 +51,9 @@ public class RtriCheck : MonoBehaviour {
             return;
         }
 
-        if( colFlg == true ){
+        // Counted once a physics step, however many triggers the player overlaps.
+        if( colFlg == true && stayTime != Time.fixedTime ){
+            stayTime = Time.fixedTime;
             this.colTime += Time.deltaTime;
             // Staying in terrain contact for more than 2 seconds restarts the player; the flag is
             // cleared first so it fires once per contact.

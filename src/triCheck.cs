@@ -4,6 +4,7 @@ public class triCheck : MonoBehaviour {
 
 	public bool colFlg;
 	public float colTime;
+	private float stayTime;	// the physics step whose stay was counted
 	
 	public GameObject gameobjTop;
 	private PlayerCtrlNew PCNew;
@@ -49,9 +50,11 @@ public class triCheck : MonoBehaviour {
 
 
 		// Staying in terrainTag contact for over 2 seconds restarts the player; this check is
-		// skipped once the goal is reached.
-		if( colFlg )
+		// skipped once the goal is reached. The time is counted once a physics step, however many
+		// triggers the player overlaps.
+		if( colFlg && stayTime != Time.fixedTime )
 		{
+			stayTime = Time.fixedTime;
 			colTime += Time.deltaTime;
 			if( colTime > 2.0f )
 			{

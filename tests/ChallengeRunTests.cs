@@ -113,7 +113,7 @@ public class ChallengeRunTests : World
 	public void IdleWarningCountsDownAndTheRestartEndsTheRun()
 	{
 		Load();
-		Run("wait 405");	// idle time counts from the first step, countdown included
+		Run("wait 589");	// idle time counts from GO (frame 184), not through the countdown
 		Assert.False(gsc.ReverseFlg);
 		Run("wait 75");		// 8 s idle: 2 s left
 		Assert.True(gsc.ReverseFlg);
@@ -133,9 +133,23 @@ public class ChallengeRunTests : World
 		Assert.Equal(0, gsc.Life);
 		Assert.True(gsc.ChkPt[3].Entry);
 		Assert.Equal(gsc.playTimer, gsc.ChkPt[3].CheckTime);
-		Assert.InRange(gsc.playTimer, 14.5f, 15.5f);	// from GO at 3 s to 8 + 10 s
+		Assert.InRange(gsc.playTimer, 17.5f, 18.5f);	// from GO: 8 + 10 s
 		Assert.True(Over, gsc.state.ToString());
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TwoTerrainTriggersAtOnceStillTakeTwoSecondsToRestart()
+	{
+		Load();
+		Run("wait 190");
+		// Two overlapping terrainTag triggers, wide enough for the whole stay.
+		Vector3 at = player.transform.position;
+		for (int i = 0; i < 2; i++) Host.Box(Host.Obj("terrain" + i, null, at.x + i, at.y), 200, 20, true).gameObject.tag = "terrainTag";
+		int n = 0;
+		for (; n < 200 && gsc.Life > 0; n++) Run("wait 1");
+		Assert.InRange(n, 118, 124);
+		Assert.Contains("player dead", Log);
 	}
 
 	[Fact]

@@ -272,6 +272,22 @@ public class StoryRunTests : World
 	}
 
 	[Fact]
+	public void TheSecondJumpWaitsEvenWhenNoPhysicsStepFollowsThePress()
+	{
+		Go();
+		// 60 frames a second, 50 steps: the presses fall on each frame of the cycle, one with no step after it.
+		for (int k = 0; k < 6; k++) {
+			Engine.Frames(k);
+			Press(KeyCode.X);
+			Engine.Frames(10);
+			Assert.Equal(PlayerCtrlNew.jmpSW.ONE, pc.jumpSw);
+			rb.velocity = new Vector2(5, -25);
+			Until(() => pc.jumpSw == PlayerCtrlNew.jmpSW.WAIT, 90);
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void DoubleTapWithinAThirdOfASecondBrakes()
 	{
 		Go();
@@ -344,6 +360,10 @@ public class StoryRunTests : World
 		Assert.Equal(2, gs.Life);
 		Assert.InRange(Until(() => gs.Life == 1, 20), 5, 15);
 		RestartsAt(new Vector2(1.5f, 1.4f));
+
+		// Two terrain triggers overlapped at once still take 2 s.
+		for (int i = 0; i < 2; i++) Host.Box(Host.Obj("terrain" + i, null, Pos.x + i, Pos.y), 200, 20, true).gameObject.tag = "terrainTag";
+		Assert.InRange(Until(() => gs.Life == 0, 200), 118, 124);
 		Assert.Empty(Engine.Errors);
 	}
 

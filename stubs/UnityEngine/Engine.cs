@@ -70,6 +70,7 @@ namespace UnityEngine
 			while (Time.timeScale > 0 && fixedClock >= Time.fixedDeltaTime - 1e-5f) {
 				fixedClock -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
+				Time.fixedTime += Time.fixedDeltaTime;
 				foreach (MonoBehaviour m in Live()) if (m.started) Call(m, "FixedUpdate", null);
 				Physics2D.Step(Time.fixedDeltaTime);
 				Time.deltaTime = dt;
