@@ -695,6 +695,7 @@ public class UIController : MonoBehaviour {
 				}else if(serv.state == HttpConnector.State.TIMEOUT){		// connect timeout
 					// The coroutine is stopped only on timeout, where it may still be running.
 					StopCoroutine (coroutine);
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_ACCESS;
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.NOTREACHABLE)	// noconnect
@@ -813,6 +814,7 @@ public class UIController : MonoBehaviour {
 					}
 				}else if(serv.state == HttpConnector.State.TIMEOUT){		// connect timeout
 					StopCoroutine (coroutine);
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_ACCESS;
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.NOTREACHABLE)	// noconnect
@@ -1047,6 +1049,7 @@ public class UIController : MonoBehaviour {
 							httpConnectPhase = 0;
 						}
 					} else {
+						preState = gsc.state;
 						gsc.state = GameSystemController.State.ERROR_ACCESS;
 						httpConnectPhase = 0;
 					}
@@ -1060,6 +1063,7 @@ public class UIController : MonoBehaviour {
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.TIMEOUT){		// connect timeout
 					StopCoroutine (coroutine);
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_ACCESS;
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.NOTREACHABLE)	// noconnect
@@ -1134,6 +1138,7 @@ public class UIController : MonoBehaviour {
 							httpConnectPhase = 2;
 						}
 					}else {
+						preState = gsc.state;
 						gsc.state = GameSystemController.State.ERROR_ACCESS;
 						httpConnectPhase = 0;
 					}
@@ -1147,6 +1152,7 @@ public class UIController : MonoBehaviour {
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.TIMEOUT){		// connect timeout
 					StopCoroutine (coroutine);
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_ACCESS;
 					httpConnectPhase = 0;
 				}else if(serv.state == HttpConnector.State.NOTREACHABLE)	// noconnect
@@ -1552,8 +1558,9 @@ public class UIController : MonoBehaviour {
 		}else	if (gsc.state == GameSystemController.State.ERROR_ACCESS_RETRY) {
 			// retry
 			httpConnectPhase = 0;
-			// Access retry always restarts the clear flow, whichever flow failed.
-			gsc.state = GameSystemController.State.CLEAR;
+			// Access retry goes back to the state saved when the error happened, which restarts
+			// that flow from phase 0.
+			gsc.state = preState;
 		}else	if (gsc.state == GameSystemController.State.ERROR_ACCESS_MENU) {
 			// menu
 			if (gsc.state != GameSystemController.State.RETURN_MENU) {
@@ -1869,8 +1876,8 @@ public class UIController : MonoBehaviour {
 		if (! ChallengeFlag) {
 			float relX = StartObj.transform.position.x - CHStartPosX;									// relative x
 			float num = Mathf.Clamp01 (relX / CHGoalPosX);												// 0-1
-			float posX = map_frame.rectTransform.sizeDelta.x * num;										// position x
 			if (map_slider != null && map_frame != null && map_star != null) {
+				float posX = map_frame.rectTransform.sizeDelta.x * num;									// position x
 				map_slider.value = num;																	// star position
 				map_star.rectTransform.anchoredPosition = new Vector2 (posX, map_star.rectTransform.anchoredPosition.y);				// map star
 			}

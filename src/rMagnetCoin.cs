@@ -84,10 +84,10 @@ public class rMagnetCoin : MonoBehaviour {
 		if (other.gameObject.tag == "Player" || other.gameObject.tag == "Yukine" ) {
 			SoundManager.Instance.PlaySE(SOUNDNUMBER.COIN);
 
-			// The type comes from the exact object name; any name other than coinb or coins counts
-			// as gold.
-			if( this.gameObject.name == "coinb" ) gsCtrl.CoinC++;
-			else if( this.gameObject.name == "coins" ) gsCtrl.CoinS++;
+			// The type comes from the start of the object name (mapCreate's copies are named
+			// "coinb(Clone)"); any name other than coinb or coins counts as gold.
+			if( this.gameObject.name.StartsWith("coinb") ) gsCtrl.CoinC++;
+			else if( this.gameObject.name.StartsWith("coins") ) gsCtrl.CoinS++;
 			else gsCtrl.CoinG++;
 
 			gsCtrl.Coin++;
@@ -103,8 +103,8 @@ public class rMagnetCoin : MonoBehaviour {
 		if (other.gameObject.tag == "Player" || other.gameObject.tag == "Yukine" ) {
 			SoundManager.Instance.PlaySE(SOUNDNUMBER.COIN);
 
-			if( this.gameObject.name == "coinb" ) gsCtrl.CoinC++;
-			else if( this.gameObject.name == "coins" ) gsCtrl.CoinS++;
+			if( this.gameObject.name.StartsWith("coinb") ) gsCtrl.CoinC++;
+			else if( this.gameObject.name.StartsWith("coins") ) gsCtrl.CoinS++;
 			else gsCtrl.CoinG++;
 
 			gsCtrl.Coin++;

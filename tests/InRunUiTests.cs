@@ -4,10 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,15 +14,15 @@ using S = GameSystemController.State;
 public class InRunUiTests : World, IDisposable
 {
 	GameServer server;
-	HttpListener fake;
-	readonly ConcurrentDictionary<string, string> answers = new ConcurrentDictionary<string, string>();
+	FakeServer fake;
+	ConcurrentDictionary<string, string> answers => fake.answers;
 	readonly StringWriter serverLog = new StringWriter();
 	GameSystemController gsc;
 
 	void IDisposable.Dispose()
 	{
 		server?.Stop();
-		fake?.Close();
+		fake?.Stop();
 		Dispose();
 	}
 
@@ -43,27 +40,10 @@ public class InRunUiTests : World, IDisposable
 		return id.Remove(id.Length - 10);
 	}
 
-	// A server of the test's own: each path under runner_2016/ answers what `answers` holds (user 42).
+	// A server of the test's own (user 42).
 	void Fake()
 	{
-		var t = new TcpListener(IPAddress.Loopback, 0);
-		t.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port;
-		t.Stop();
-		fake = new HttpListener();
-		fake.Prefixes.Add(url + "/");
-		fake.Start();
-		new Thread(() => {
-			while (true) {
-				HttpListenerContext c;
-				try { c = fake.GetContext(); } catch (Exception) { return; }
-				new StreamReader(c.Request.InputStream).ReadToEnd();
-				answers.TryGetValue(c.Request.Url.AbsolutePath.Replace("/runner_2016/", ""), out string a);
-				c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(a ?? "NG"));
-				c.Response.Close();
-			}
-		}) { IsBackground = true }.Start();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		fake = new FakeServer();
 		PlayerPrefs.SetString("user_id", "42abcdefghij");
 		Defaults();
 	}
@@ -451,5 +431,19 @@ public class InRunUiTests : World, IDisposable
 		Assert.Contains("c_game_over -> OK", Served);
 		Click("BtnGameOverMenu");
 		ToMenu();
+	}
+
+	[Fact]
+	public void TheAccessRetryAfterAGameOverReturnsToItsFlow()
+	{
+		Fake();
+		answers["c_user_stamina"] = "{\"befor_stamina\":\"x\"}";
+		Load();
+		Over();
+		Opens("ErrorAccessDialog");
+		Defaults();
+		Click("BtnErrorAccessRetry");
+		Opens("GameOverDialog");
+		Assert.Equal(S.GAMEOVER_WAIT, gsc.state);
 	}
 }
