@@ -417,9 +417,9 @@ public class HttpConnector : MonoBehaviour
 		string time_url = "https://runner-api.example/runner_2016/c_server_time";
 		WWW result = new WWW(time_url);
 		yield return result;
-		if (result.error == null) {
+		DateTime now_time;
+		if (result.error == null && DateTime.TryParseExact(result.text.Trim(), "yyyy-MM-dd HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out now_time)) {
 			MyDebug.Log(result.text);
-			DateTime now_time = DateTime.ParseExact(result.text, "yyyy-MM-dd HH:mm:ss", null);
 			DateTime last_time = DateTime.ParseExact("2015-02-16 00:00:00", "yyyy-MM-dd HH:mm:ss", null);
 			MyDebug.Log(now_time);
 			MyDebug.Log(last_time);

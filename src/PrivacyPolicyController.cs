@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// Shows the consent panel until the player agrees, and again when the app version increases.
@@ -24,9 +25,8 @@ public class PrivacyPolicyController : MonoBehaviour {
 		// -1 means consent was never given. Only 1 counts as agreed.
 		int privacy = PlayerPrefs.GetInt("PrivacyPolicy", -1);
 		int result_version = PlayerPrefs.GetInt("result_version", 0);
-        // Removes the dots from the version string. For example, "1.2.3" becomes 123. This assumes
-        // the result is all digits.
-        int version = int.Parse(SoundManager.Instance.AppVersionGet().Replace(".", string.Empty));
+        // Three digits for each part of the version string. For example, "1.2.3" becomes 1002003.
+        int version = SoundManager.Instance.AppVersionGet().Split('.').Aggregate(0, (v, part) => v * 1000 + int.Parse(part));
         MyDebug.Log("privacy: " + privacy);
         MyDebug.Log("result_version: " + result_version);
         MyDebug.Log("version: " + version);
@@ -77,7 +77,7 @@ public class PrivacyPolicyController : MonoBehaviour {
     {
         // Stores both consent and the version it was given for, so the panel stays closed until
         // the next version increase.
-        int version = int.Parse(SoundManager.Instance.AppVersionGet().Replace(".", string.Empty));
+        int version = SoundManager.Instance.AppVersionGet().Split('.').Aggregate(0, (v, part) => v * 1000 + int.Parse(part));
 
 		PlayerPrefs.SetInt ("PrivacyPolicy", 1);
         PlayerPrefs.SetInt("result_version", version);

@@ -351,7 +351,7 @@ public class RankingController : MonoBehaviour {
 		                }
 					}
 					list_make_flag = false;
-				} catch (UnityException e) {
+				} catch (Exception e) {
 					MyDebug.Log(e);
 					OpenCallBackPanel();
 					list_make_flag = false;
@@ -366,6 +366,7 @@ public class RankingController : MonoBehaviour {
 				/* 利用制限ユーザー */
 					MyDebug.Log("CHECK USER NAME");
 					ClosePanel();
+					list_make_flag = false;
 					RegistUserNameController.instance.DoCheckRegistUserName();
 			} else if (ranking_data.IndexOf("ranking_maintenance_flag") == 0) {
 				/* ランキング メンテナンス */
@@ -373,8 +374,8 @@ public class RankingController : MonoBehaviour {
 					OpenCallBackPanel();
 					Text ranking_maintenance_text 	= GameObject.Find("GetMessage").GetComponentInChildren<Text>();
 					// The maintenance message is read from the first JSON element of the same
-					// reply.
-					ranking_maintenance_text.text	= json[0].GetField("ranking_maintenance_text").str;
+					// reply, when it has one.
+					if (json[0] != null) ranking_maintenance_text.text	= json[0].GetField("ranking_maintenance_text").str;
 					list_make_flag = false;
 					Handheld.StopActivityIndicator();
 				} else {
@@ -404,10 +405,9 @@ public class RankingController : MonoBehaviour {
 		string time_url =  "https://game.example/runner_2016/c_server_time";
 		WWW result = new WWW(time_url);
 		yield return result;
-		if (result.error == null) {
-			// Server time must arrive exactly as "yyyy-MM-dd HH:mm:ss", otherwise ParseExact
-			// throws.
-			DateTime now_time	= DateTime.ParseExact(result.text, "yyyy-MM-dd HH:mm:ss", null);
+		// Server time must arrive as "yyyy-MM-dd HH:mm:ss", otherwise nothing is requested.
+		DateTime now_time;
+		if (result.error == null && DateTime.TryParseExact(result.text.Trim(), "yyyy-MM-dd HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out now_time)) {
 			DateTime open_time	= DateTime.ParseExact("2015-02-17 00:00:00", "yyyy-MM-dd HH:mm:ss", null);
 			// The serial is only requested while the server time is not after the fixed open_time,
 			// and only for rank 10 or better.

@@ -10,10 +10,12 @@ using Xunit;
 public class TopMenuTests : World, IDisposable
 {
 	GameServer server;
+	FakeServer fake;
 
 	void IDisposable.Dispose()
 	{
 		server?.Stop();
+		fake?.Stop();
 		Dispose();
 	}
 
@@ -21,7 +23,7 @@ public class TopMenuTests : World, IDisposable
 	void Setup(bool agreed = true, bool serve = true)
 	{
 		Host.RegisterScenes();
-		if (agreed) { PlayerPrefs.SetInt("PrivacyPolicy", 1); PlayerPrefs.SetInt("result_version", 100); }
+		if (agreed) { PlayerPrefs.SetInt("PrivacyPolicy", 1); PlayerPrefs.SetInt("result_version", 1000000); }
 		if (serve) { server = GameServer.Start(); Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl); }
 	}
 
@@ -86,7 +88,7 @@ public class TopMenuTests : World, IDisposable
 		Assert.True(IsOpen("privacy_panel") && IsOpen("mask_panel"));
 		Run("click privacy_agree_button");
 		Assert.Equal(1, PlayerPrefs.GetInt("PrivacyPolicy", -1));
-		Assert.Equal(100, PlayerPrefs.GetInt("result_version", 0));
+		Assert.Equal(1000000, PlayerPrefs.GetInt("result_version", 0));
 		Launch();
 		Assert.False(IsOpen("privacy_panel") || IsOpen("mask_panel"));
 		PlayerPrefs.DeleteAll();
@@ -202,13 +204,15 @@ public class TopMenuTests : World, IDisposable
 	[Fact]
 	public void PrivacyIsAskedAgainAfterAVersionRise()
 	{
-		Setup(serve: false);
-		PlayerPrefs.SetInt("result_version", 99);
+		Setup(agreed: false, serve: false);
+		SoundManager.Instance.appVersion = "1.0.10";
 		Launch();
-		Assert.True(IsOpen("privacy_panel") && IsOpen("mask_panel"));
-		PlayerPrefs.SetInt("result_version", 100);
+		Run("click privacy_agree_button");
 		Launch();
 		Assert.False(IsOpen("privacy_panel") || IsOpen("mask_panel"));
+		SoundManager.Instance.appVersion = "1.1.0";
+		Launch();
+		Assert.True(IsOpen("privacy_panel") && IsOpen("mask_panel"));
 	}
 
 	[Fact]
@@ -240,5 +244,26 @@ public class TopMenuTests : World, IDisposable
 		Run("click button_stage_ranking1", "wait 5");
 		Assert.Contains(Grid + "RankingData_0/UserName: ゆき さん", Screen);
 		Assert.Contains(Grid + "RankingData_0/UserScore: 1,234 Pt", Screen);
+	}
+
+	[Fact]
+	public void RankingsOpenAgainAfterAnNgAMaintenanceFlagOrABadRow()
+	{
+		Setup(serve: false);
+		fake = new FakeServer();
+		fake.answers["c_user_stamina"] = "{\"befor_stamina\":3}";
+		PlayerPrefs.SetString("user_id", "42abcdefghij");
+		Launch();
+		string me = "{\"my_name\":\"ゆき\",\"my_rank\":\"1\",\"next_rank_need_point\":\"XXX\"}";
+		int point = 1000;
+		foreach (string bad in new[] { "NG", "ranking_maintenance_flag", "[{\"rank\":\"-\",\"user_name\":\"あ\",\"point\":\"1\"}," + me + "]" }) {
+			fake.answers["c_my_rank/ranking_list"] = bad;
+			Run("click button_stage_ranking1", "wait 5");
+			if (IsOpen("ranking_panel")) Run("click ranking_close_button");
+			fake.answers["c_my_rank/ranking_list"] = "[{\"rank\":\"1\",\"user_name\":\"あ\",\"point\":\"" + ++point + "\"}," + me + "]";
+			Run("click button_stage_ranking1", "wait 5");
+			Assert.Contains(Grid + "RankingData_0/UserScore: " + point.ToString("#,##0") + " Pt", Screen);
+			Run("click ranking_close_button");
+		}
 	}
 }
