@@ -275,7 +275,7 @@ public class StoryRunTests : World
 	public void TheSecondJumpWaitsEvenWhenNoPhysicsStepFollowsThePress()
 	{
 		Go();
-		// 60 frames a second, 50 steps: the presses fall on each frame of the cycle, one with no step after it.
+		// 60 frames a second, 50 steps: the presses fall at several points of the cycle, one with no step after it.
 		for (int k = 0; k < 6; k++) {
 			Engine.Frames(k);
 			Press(KeyCode.X);
