@@ -43,7 +43,6 @@ public class PrivacyPolicyController : MonoBehaviour {
         }
         else if (result_version < version)//バージョンアップ確認
         {
-            // The stored version is passed first and the current version second.
             VersionUpCheck(result_version, version);        
         }
 	}
@@ -85,13 +84,13 @@ public class PrivacyPolicyController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Within this method, the first parameter holds the stored version and the second holds the
-    /// current one, as Start passes them.
+    /// Asks for consent again when the stored version is older than the current one; otherwise
+    /// stores the current version.
     /// </summary>
-    public void VersionUpCheck(int version, int result_version)
+    public void VersionUpCheck(int result_version, int version)
     {
 
-        if (version < result_version)
+        if (result_version < version)
         {
             MyDebug.Log("VersionUpCheck true");
 
@@ -101,7 +100,7 @@ public class PrivacyPolicyController : MonoBehaviour {
         else
         {
             MyDebug.Log("VersionUpCheck false");
-            PlayerPrefs.SetInt("result_version", result_version);
+            PlayerPrefs.SetInt("result_version", version);
         }
 
         PlayerPrefs.Save();
