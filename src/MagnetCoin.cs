@@ -8,7 +8,7 @@ public class MagnetCoin : MonoBehaviour
 	private float speed = 40f;
 	public GameSystemController gsCtrl;
 	private float ctimer;
-	private bool enabled;
+	private bool isVisible;
 
 	void Awake ()
 	{
@@ -17,12 +17,12 @@ public class MagnetCoin : MonoBehaviour
 
 	void OnBecameVisible ()
 	{
-		this.enabled = true;
+		this.isVisible = true;
 	}
 	
 	void OnBecameInvisible ()
 	{
-		this.enabled = false;
+		this.isVisible = false;
 	}
 
 	//初期化
@@ -34,7 +34,7 @@ public class MagnetCoin : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if (gsCtrl.isMagnet && this.enabled) {
+		if (gsCtrl.isMagnet && this.isVisible) {
 			this.StartMagnetCoin ();
 		}
 	}

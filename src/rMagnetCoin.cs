@@ -14,7 +14,7 @@ public class rMagnetCoin : MonoBehaviour {
 
 	private float speed = 40;
 	private float ctimer;
-	private bool Enabled;
+	private bool isVisible;
 	public float mpos;
 
 	private void Awake()
@@ -26,13 +26,13 @@ public class rMagnetCoin : MonoBehaviour {
 	/// Only rendered coins are pulled; in the editor the Scene view also counts as rendering.
 	/// </summary>
 	private void OnBecameVisible() {
-		Enabled = true;
+		isVisible = true;
 
 	}
 	
 	
 	private void OnBecameInvisible() {
-		Enabled = false;
+		isVisible = false;
 	}
 
 
@@ -45,7 +45,7 @@ public class rMagnetCoin : MonoBehaviour {
 	// Update is called once per frame
 	private void Update () {
 
-		if( gsCtrl.isMagnet && Enabled ) StartMagnetCoin();
+		if( gsCtrl.isMagnet && isVisible ) StartMagnetCoin();
 
 		playerDistCheck();
 	}
