@@ -233,12 +233,10 @@ public class PlayerCtrlNew : MonoBehaviour {
 		if(tHit.collider != null) this.TerrainDistSet(tHit.distance);
 
         Vector2 vdir = rb.velocity.normalized;
-		float svel = rb.velocity.sqrMagnitude;
 
         this.reverseCheck(vdir);
 
 		//アニメの切り替え
-		int 	tempspd = (int)gsCtrl.Speed;
 		// Maps speed 10..70 to 0..1, e.g. speed 40 gives 0.5. Speed 0 gives about -0.17.
 		float	animspd = (gsCtrl.Speed - 10)/ (70-10);
 		if(animspd > 1f) animspd = 1f;
@@ -739,10 +737,9 @@ public class PlayerCtrlNew : MonoBehaviour {
 	public void HitAnimSet(){
 		animwork.SetTrigger("HIT");
 
-		GameObject coinPartOb;
 		float posX = this.transform.position.x;
 		float posY = this.transform.position.y;
-		coinPartOb = Instantiate(coinPart, new Vector3(posX, posY+1f, -11f), Quaternion.identity) as GameObject;
+		Instantiate(coinPart, new Vector3(posX, posY+1f, -11f), Quaternion.identity);
 		gsCtrl.coinDrop();
 
 		Debug.Log(" hit anime start ");

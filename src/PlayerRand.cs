@@ -321,7 +321,6 @@ public class PlayerRand : MonoBehaviour
 		Vector2 nor = r2d.velocity.normalized;
 		RaycastHit2D tHit = Physics2D.Raycast(this.transform.position, Vector2.down, Mathf.Infinity, 1 << TerLayerNum);
 		if(tHit.collider != null) TerrainDistSet(tHit.distance);
-		float powerF = r2d.velocity.sqrMagnitude;
 
 
 		standigCheck();
@@ -335,9 +334,6 @@ public class PlayerRand : MonoBehaviour
 		reverseCheck(nor);
 
 		PlayerMovDistChange();
-
-		//速度
-		int speed = (int)gsCtrl.Speed;
 
         // Maps speed to the animator range: 10 becomes 0, 70 becomes 1, and the result is clamped
         // to [-1, 1].
@@ -882,13 +878,11 @@ public class PlayerRand : MonoBehaviour
 	animwork.SetTrigger("HIT");	
 		
 	//コイン散りばめる
-	GameObject partObj;
-	
 	float x = this.transform.position.x;
 	float y = this.transform.position.y;
 	
 	// z = -11 places the coins in front of the scene.
-	partObj = Instantiate(coinPart, new Vector3(x, y+1, -11), Quaternion.identity) as GameObject;
+	Instantiate(coinPart, new Vector3(x, y+1, -11), Quaternion.identity);
 	gsCtrl.coinDrop ();
 	
 		Debug.Log(" hit anime start ");

@@ -387,7 +387,6 @@ public class RankingController : MonoBehaviour {
 				Handheld.StopActivityIndicator();
 		} else {
 			// ranking_dataがnullの場合の表示
-			GameObject ranking_object 	= ranking_data_obj;
 			Image ranking_sprite	= ranking_data_obj.transform.Find("RankingImage").GetComponentInChildren<Image>();
 			Text user_rank		= ranking_data_obj.transform.Find("UserRank").GetComponentInChildren<Text>();
 			Text user_name		= ranking_data_obj.transform.Find("UserName").GetComponentInChildren<Text>();

@@ -7,7 +7,6 @@ public class mainCheck : MonoBehaviour {
 	private int startCount;
 	public Text tex2;
 	public Image imgGS;
-	private mainCheck mck;
 	private void Start () {
 		startFlg = false;
 		startCount = 0;
@@ -25,8 +24,7 @@ public class mainCheck : MonoBehaviour {
 		if (startCount >= 180) {
 			Debug.Log (" game start");
 			Application.LoadLevel("sc1");
-			mck = this.gameObject.GetComponent<mainCheck>();
-			Destroy(mck);
+			Destroy(this);
 		}
 		tex2.text = startCount.ToString ();
 		imgGS.fillAmount = (startCount)/ 180f; 

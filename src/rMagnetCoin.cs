@@ -53,14 +53,12 @@ public class rMagnetCoin : MonoBehaviour {
 	public void StartMagnetCoin () {
 		if (!player) return;
 
-		Vector2 spos;
 		Vector2 p1 = gameObject.transform.position;
-		Vector2 p2 = new Vector2(p1.x,p1.y);
 		// The target is 1 unit above the player's pivot, and only coins within distance move. At
 		// speed 40 and 60 fps, that is about 0.67 units per frame.
-		spos = new Vector2(player.transform.position.x,player.transform.position.y+1f);
+		Vector2 spos = new Vector2(player.transform.position.x,player.transform.position.y+1f);
 
-		if(Vector2.Distance(spos, p2) < distance){  
+		if(Vector2.Distance(spos, p1) < distance){  
 			float step = speed * Time.deltaTime;
 			gameObject.transform.position = Vector3.MoveTowards(transform.position, spos, step);
 			

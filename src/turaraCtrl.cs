@@ -67,13 +67,11 @@ public class turaraCtrl : MonoBehaviour {
 
 	private bool PlayerPosChk()
 	{
-		Vector2 spos;
 		// Both points use the player's y, so only horizontal distance counts; icicle x 50, player
 		// x 44 and ON_DIST 8 trigger the fall.
 		Vector2 p1 = new Vector2(transform.position.x , player.transform.position.y );
 		Vector2 p2 = new Vector2(player.transform.position.x , player.transform.position.y);
-		spos = p2;
-		dist = Vector2.Distance( spos, p1);
+		dist = Vector2.Distance( p2, p1);
 		if( dist < ON_DIST ) return true;
 		else return false;
 
@@ -81,13 +79,9 @@ public class turaraCtrl : MonoBehaviour {
 
 	void OnTriggerExit2D (Collider2D coll) {
 
-		bool ground_f = false;
-
 		// Leaving a Groundt trigger sets ground_flg, and Move then destroys the icicle on its next
 		// Update.
-		if (coll.gameObject.CompareTag("Groundt") ) ground_f = true;
-
-		if( ground_f == true ) ground_flg = true;
+		if (coll.gameObject.CompareTag("Groundt") ) ground_flg = true;
 	}
 
 

@@ -38,11 +38,10 @@ public class yukiDamaCtrl : MonoBehaviour {
 		switch( tamaSW )
 		{
 		case 0:
-			Vector2 spos;
 			Vector2 p1 = gameObject.transform.position;
 			// Uses the player's y, so only horizontal distance is compared.
 			Vector2 p2 = new Vector2(p1.x,player.transform.position.y);
-			spos = player.transform.position;
+			Vector2 spos = player.transform.position;
 
 			// 二点間距離の足して距離判定
 			if(Vector2.Distance(spos, p2) < distance){  
@@ -77,9 +76,7 @@ public class yukiDamaCtrl : MonoBehaviour {
 
 		// 球が止まるまでスイッチを切らない
 
-		Rigidbody2D rb2d = transform.GetComponent<Rigidbody2D>();
-
 		// Speed is read in the physics step and used in Update.
-		this.tamaSpd = rb2d.velocity.magnitude;
+		this.tamaSpd = r2d.velocity.magnitude;
 	}
 }
