@@ -290,16 +290,16 @@ public class HttpConnector : MonoBehaviour
 	{
 		int[] nums = new int[3];
 		nums[0] = (int)Math.Floor(time/60);
-		nums[1] = (int)Math.Floor((double)(time%60));
+		nums[1] = (int)Math.Floor(time%60);
 		nums[2] = (int)((time %1)*100);
 		if(nums[2] == 100)
 		{
 			nums[2] = 0;
-			nums[1] = (int)Math.Floor((double)(time%60)) + 1;
+			nums[1] = (int)Math.Floor(time%60) + 1;
 			if(nums[1] == 60)
 			{
 				nums[1] = 0;
-				nums[0] = (int)Math.Floor((double)(time/60)) + 1;
+				nums[0] = (int)Math.Floor(time/60) + 1;
 			}
 		}
 		return nums;

@@ -1919,7 +1919,7 @@ public class UIController : MonoBehaviour {
 	{
 		// Divides by JumpDivRate and truncates to two decimals. With a raw value of 10, 1000 / 3 =
 		// 333.33 floors to 333, giving 3.33.
-		return (float)System.Math.Floor ((double)((flyingDist * 100) / JumpDivRate)) / 100;
+		return (float)System.Math.Floor ((flyingDist * 100) / JumpDivRate) / 100;
 	}
 
 	// running distance calc and set
@@ -1927,7 +1927,7 @@ public class UIController : MonoBehaviour {
 	{
 		// Only truncates to two decimals. 12.345 becomes 1234.5, which floors to 1234, giving
 		// 12.34.
-		return (float)System.Math.Floor ((double)((runningDist * 100) / 1.0f)) / 100.0f;
+		return (float)System.Math.Floor ((runningDist * 100) / 1.0f) / 100.0f;
 	}
 
 	// スタートカウントチェック=====================================================================
