@@ -297,7 +297,7 @@ public class PlayerRand : MonoBehaviour
 			if(standingTime >= standingTimeMax - 3f){
 				standingTimeWarnig = true;
 
-				if(standingTime >= 10f){
+				if(standingTime >= standingTimeMax){
 					gsCtrl.ReverseFlg = false;
 					PlayerReStart();
 				}else{

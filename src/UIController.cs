@@ -2003,17 +2003,17 @@ public class UIController : MonoBehaviour {
 			// Coin counts are capped the same way as on screen, so the values sent match what the
 			// player saw.
 			if (gsc.CoinG >= LimitCoinMax && LimitParameterMax) {
-				CP4_CG = 9999;
+				CP4_CG = LimitCoinMax;
 			} else {
 				CP4_CG = gsc.CoinG;
 			}
 			if (gsc.CoinS >= LimitCoinMax && LimitParameterMax) {
-				CP4_CS = 9999;
+				CP4_CS = LimitCoinMax;
 			} else {
 				CP4_CS = gsc.CoinS;
 			}
 			if (gsc.CoinC >= LimitCoinMax && LimitParameterMax) {
-				CP4_CC = 9999;
+				CP4_CC = LimitCoinMax;
 			} else {
 				CP4_CC = gsc.CoinC;
 			}
@@ -2024,7 +2024,7 @@ public class UIController : MonoBehaviour {
 			float CP4_DD = getFlyingDistDivRate (gsc.FlyingDist);					// jump distance
 
 			if (CP4_DD >= LimitJumpMax && LimitParameterMax) {
-				CP4_DD = 999.99f;
+				CP4_DD = LimitJumpMax;
 			}
 			// The jump distance goes through a string so the text sent as jd and the score
 			// computed from it use the same rounding.
@@ -2406,7 +2406,7 @@ public class UIController : MonoBehaviour {
 			} else {
 				float div = getFlyingDistDivRate (gsc.FlyingDist);
 				if (div >= LimitJumpMax && LimitParameterMax) {
-					div = 999.99f;
+					div = LimitJumpMax;
 				}
 				result_distance_text.text = "" + div.ToString ("000.00");		// distance
 				result_distance_container.SetActive (true);					// distance
@@ -2434,7 +2434,7 @@ public class UIController : MonoBehaviour {
 				int spNum = (int)(System.Math.Pow ((System.Math.Ceiling ((float)calcCount / 5.0f)), 2));
 				float div = getFlyingDistDivRate (gsc.FlyingDist);
 				if (div >= LimitJumpMax && LimitParameterMax) {
-					div = 999.99f;
+					div = LimitJumpMax;
 				}
 				float calcDiv = div * JumpRate;
 				int score = (int)System.Math.Floor (calcDiv);	// jump score
@@ -2491,8 +2491,8 @@ public class UIController : MonoBehaviour {
 				if (gsc.CoinG >= LimitCoinMax && LimitParameterMax) {
 					result_coin_gold_text.text = "9999";  								// result coin gold
 					// Each coin kind adds count × rate to the total once, with capped counts taken
-					// as 9999.
-					UserData.Score += 9999 * CoinGRate;									// snap coin score
+					// as LimitCoinMax.
+					UserData.Score += LimitCoinMax * CoinGRate;									// snap coin score
 				} else {
 					result_coin_gold_text.text = "" + gsc.CoinG;  								// result coin gold
 					UserData.Score += gsc.CoinG * CoinGRate;									// snap coin score
@@ -2521,7 +2521,7 @@ public class UIController : MonoBehaviour {
 
 				int dispScore = 0;
 				if (gsc.CoinG >= LimitCoinMax && LimitParameterMax) {
-					dispScore = (9999 * CoinGRate);
+					dispScore = (LimitCoinMax * CoinGRate);
 				} else {
 					dispScore = gsc.CoinG * CoinGRate;
 				}
@@ -2575,7 +2575,7 @@ public class UIController : MonoBehaviour {
 			} else {
 				if (gsc.CoinS >= LimitCoinMax && LimitParameterMax) {
 					result_coin_silver_text.text = "9999";  								// result coin silver
-					UserData.Score += 9999 * CoinSRate;									// snap coin score
+					UserData.Score += LimitCoinMax * CoinSRate;									// snap coin score
 				} else {
 					result_coin_silver_text.text = "" + gsc.CoinS;  								// result coin silver
 					UserData.Score += gsc.CoinS * CoinSRate;									// snap coin score
@@ -2604,7 +2604,7 @@ public class UIController : MonoBehaviour {
 
 				int dispScore = 0;
 				if ( gsc.CoinS >= LimitCoinMax && LimitParameterMax) {
-					dispScore = (9999 * CoinSRate);
+					dispScore = (LimitCoinMax * CoinSRate);
 				} else {
 					dispScore = (gsc.CoinS * CoinSRate);
 				}
@@ -2657,7 +2657,7 @@ public class UIController : MonoBehaviour {
 			} else {
 				if (gsc.CoinC >= LimitCoinMax && LimitParameterMax) {
 					result_coin_bronze_text.text = "9999";  								// result coin bronze
-					UserData.Score += 9999 * CoinCRate;									// snap coin score
+					UserData.Score += LimitCoinMax * CoinCRate;									// snap coin score
 				} else {
 					result_coin_bronze_text.text = "" + gsc.CoinC;  								// result coin bronze
 					UserData.Score += gsc.CoinC * CoinCRate;									// snap coin score
@@ -2686,7 +2686,7 @@ public class UIController : MonoBehaviour {
 
 				int dispScore = 0;
 				if (gsc.CoinC >= LimitCoinMax && LimitParameterMax) {
-					dispScore = 9999 * CoinCRate;
+					dispScore = LimitCoinMax * CoinCRate;
 				} else {
 					dispScore = gsc.CoinC * CoinCRate;
 				}
