@@ -337,19 +337,19 @@ public class PlayerRand : MonoBehaviour
 
         // Maps speed to the animator range: 10 becomes 0, 70 becomes 1, and the result is clamped
         // to [-1, 1].
-        float oldSpeed = (gsCtrl.Speed - 10f) / 60f;
+        float animspd = (gsCtrl.Speed - 10f) / 60f;
 
-        if (oldSpeed > 1f)
+        if (animspd > 1f)
         {
-            oldSpeed = 1f;
+            animspd = 1f;
         }
 
-        if (oldSpeed <= -1f)
+        if (animspd <= -1f)
         {
-            oldSpeed = -1f;
+            animspd = -1f;
         }
 
-        animwork.SetFloat("SPD",oldSpeed);
+        animwork.SetFloat("SPD",animspd);
 
         // The restart position is applied here in the physics step, after ReStartProcess has
         // raised the flag during the fade.
@@ -470,9 +470,9 @@ public class PlayerRand : MonoBehaviour
         {
             if (PlayerRevFlg == true|| nor.x < -0.01f)
             {
-                float cuntDown = REVTIME_MAX - revTime;
+                float countDown = REVTIME_MAX - revTime;
                 // For example, 1.25 s remaining shows as "1.25".
-                string count = string.Format("{0:0}.{1:00}", Mathf.Floor(cuntDown), Mathf.Floor((cuntDown % 1) * 100));
+                string count = string.Format("{0:0}.{1:00}", Mathf.Floor(countDown), Mathf.Floor((countDown % 1) * 100));
                 gsCtrl.ReStartCount = count;
 
                 //プレイヤーの裏返ってる時間を足していく

@@ -9,13 +9,13 @@ public class RtriCheck : MonoBehaviour {
     private float stayTime;	// the physics step whose stay was counted
     public GameObject gameobjTop;
 
-    PlayerRand PCNew;
+    PlayerRand PRand;
 
     // Use this for initialization
     void Start () {
 		colFlg = false;
 		colTime = 0.0f;
-		PCNew = base.gameObject.GetComponent<PlayerRand> ();
+		PRand = this.gameObject.GetComponent<PlayerRand> ();
     }
 
     /// <summary>
@@ -32,22 +32,22 @@ public class RtriCheck : MonoBehaviour {
 		if (col2d.CompareTag ("CheckPointTag")) {
 	        // The restart point is offset right and up from the checkpoint, by 1.5 and 1.0 units.
 	        Vector3 colPos = col2d.transform.position + new Vector3(1.5f, 1.0f, 0.0f);
-	        PCNew.ReStartPosSet( colPos );
+	        PRand.ReStartPosSet( colPos );
 		}
 
         if( col2d.CompareTag("GoalTag") ){
-            PCNew.GoalSet();
+            PRand.GoalSet();
         }
 
         if( col2d.CompareTag("Groundt") ){
             Debug.Log(" dead zone  !!");
-            PCNew.PlayerReStart();
+            PRand.PlayerReStart();
         }
 	
 	}
 
     void OnTriggerStay2D(Collider2D col2d){
-        if( PCNew.GetGoalFlg() == true ){
+        if( PRand.GetGoalFlg() == true ){
             return;
         }
 
@@ -60,7 +60,7 @@ public class RtriCheck : MonoBehaviour {
             if( this.colTime > 2.0f ){
                 this.colFlg = false;
                  Debug.Log(" player dead !!");
-                 PCNew.PlayerReStart();
+                 PRand.PlayerReStart();
             }
         }
     }

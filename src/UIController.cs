@@ -31,8 +31,8 @@ public class UIController : MonoBehaviour {
 	// object and state =====================================
 	private GameSystemController gsc;						// sys controller
 	/// <summary>
-	/// State to return to when the network-error dialog's retry is chosen. It is written only where
-	/// a NOTREACHABLE response is handled.
+	/// State to return to when the retry of the network-error or access-error dialog is chosen. It
+	/// is written wherever a server call ends in NOTREACHABLE, TIMEOUT or an unreadable reply.
 	/// </summary>
 	private GameSystemController.State preState;
 	private SeSet ssc;										// se controller
@@ -2032,7 +2032,7 @@ public class UIController : MonoBehaviour {
 			float CP4_JP = float.Parse(cal4_jd) * JumpRate;	// jump score
 			// Jump score is the floored distance times JumpRate. 3.33 × 10 = 33.3, which floors to
 			// 33.
-			int jumpScoreFloorFlg = (int)System.Math.Floor(CP4_JP);
+			int jumpScore = (int)System.Math.Floor(CP4_JP);
 
 
 			// run distance
@@ -2091,20 +2091,20 @@ public class UIController : MonoBehaviour {
 				MyDebug.Log("-!!!!!4-----" + checkPointAry [0].CoinC + ":" + checkPointAry [1].CoinC + ":" + checkPointAry [2].CoinC + ":" + checkPointAry [3].CoinC);
 				MyDebug.Log("-!!!!!5-----" + CP1_P + ":" + CP2_P + ":" + CP3_P + ":" + CP4_P + ":" + CP4_TP);
 
-				MyDebug.Log("jump_distance:" + cal4_jd + " jump_point:" + jumpScoreFloorFlg);
+				MyDebug.Log("jump_distance:" + cal4_jd + " jump_point:" + jumpScore);
 			}
 
 			int CP4_FP = 0;
 			int CP4_TP2 = 0;
 			int CP4_GP = 0;
 			if (ChallengeFlag) {
-				CP4_TP2 = (CP4_FP + CP4_TP + CP4_LF * LifeRate + jumpScoreFloorFlg + CP4_DDRR);	// total
+				CP4_TP2 = (CP4_FP + CP4_TP + CP4_LF * LifeRate + jumpScore + CP4_DDRR);	// total
 			} else {
 				// Story score is BasePoint minus whole seconds times TimeRate. 1 min 35 s gives
 				// 50000 - 95 × 100 = 40500.
 				CP4_FP = BasePoint - ((ts [0] * 60 + ts [1]) * TimeRate);		// final point
 				if (CP4_FP < 0) CP4_FP = 0;		// as on screen
-				CP4_TP2 = (CP4_FP + CP4_TP + CP4_LF * LifeRate + jumpScoreFloorFlg);	// total
+				CP4_TP2 = (CP4_FP + CP4_TP + CP4_LF * LifeRate + jumpScore);	// total
 				// Coins earned are the total divided by GetCoinRate and floored.
 				CP4_GP = (int)System.Math.Floor ((float)CP4_TP2 / (float)GetCoinRate);
 			}
@@ -2148,7 +2148,7 @@ public class UIController : MonoBehaviour {
 			param.Add("fp", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + CP4_FP)+sq.Dequeue());
 			param.Add("tp", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + CP4_TP2)+sq.Dequeue());
 			param.Add("jd", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + cal4_jd.Trim())+sq.Dequeue());
-			param.Add("jp", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + jumpScoreFloorFlg)+sq.Dequeue());
+			param.Add("jp", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + jumpScore)+sq.Dequeue());
 			param.Add("gpt", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + CP4_GP)+sq.Dequeue());
 			param.Add("mg", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + CP4_DDR.Trim())+sq.Dequeue());
 			param.Add("mgp", sq.Dequeue()+serv.EncryptRJ128(SendTime, SendKey, "" + CP4_DDRR)+sq.Dequeue());
