@@ -52,16 +52,16 @@ public class OutOfScrChk : MonoBehaviour {
 
 	private void coinInstant (Transform parent)
 	{
-		GameObject obj2 = GameObject.Instantiate (coinObj) as GameObject;
+		GameObject coin = GameObject.Instantiate (coinObj) as GameObject;
 		if (parent != null) {
 			//最終的に座標系を調整して、位置が求まる
-			obj2.transform.localPosition = new Vector3 (parent.position.x, parent.position.y, -1);
-			obj2.transform.localPosition += new Vector3 (-0.5f, 0.5f, 0.0f);
+			coin.transform.localPosition = new Vector3 (parent.position.x, parent.position.y, -1);
+			coin.transform.localPosition += new Vector3 (-0.5f, 0.5f, 0.0f);
 		} else {
-			obj2.transform.localPosition = Vector3.zero;
+			coin.transform.localPosition = Vector3.zero;
 		}
-		obj2.transform.localRotation = Quaternion.identity;
-		obj2.transform.localScale = Vector3.one;
+		coin.transform.localRotation = Quaternion.identity;
+		coin.transform.localScale = Vector3.one;
 		print ("coin inst");	
 	}
 

@@ -113,8 +113,8 @@ public class PlayerCtrlNew : MonoBehaviour {
 		fadeCtrl = GameObject.Find("CanvasGameUI/DialogContainer/Fade").GetComponent<FadeCtrl>();
 
 		// Respawn point is 1.5 right and 1 up of the start position.
-		Vector3 retrytPos = this.transform.position + new Vector3( 1.5f, 1f, 0f);
-		ReStartPosSet( retrytPos);
+		Vector3 retryPos = this.transform.position + new Vector3( 1.5f, 1f, 0f);
+		ReStartPosSet( retryPos);
 
 		this.TerrainCollInit();
 	}

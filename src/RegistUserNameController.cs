@@ -31,8 +31,8 @@ public class RegistUserNameController : MonoBehaviour
 		if (PlayerPrefs.GetInt("ban_user", 0) == 1) {
 			ServerNotificationController.instance.OpenBanPanel();
 		} else {
-			GameObject TestObj	= GameObject.Find("NameInput");
-			if (TestObj != null) {
+			GameObject nameInputObj	= GameObject.Find("NameInput");
+			if (nameInputObj != null) {
 				mInput				= GameObject.Find("NameInput").GetComponent<InputField>();
 				errorText			= GameObject.Find("errorText").GetComponent<Text>();
 				getName				= GameObject.Find("GetName").GetComponent<Text>();

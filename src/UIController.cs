@@ -1846,9 +1846,9 @@ public class UIController : MonoBehaviour {
 	private void MiniMapInit()
 	{
 		if (ChallengeFlag) {
-			GameObject obj1 = GameObject.Find ("CanvasGameUI/MapBar");							// object map
-			if (obj1 != null) {
-				map_slider = obj1.GetComponent<Slider> ();										//  map slider
+			GameObject mapBarObj = GameObject.Find ("CanvasGameUI/MapBar");							// object map
+			if (mapBarObj != null) {
+				map_slider = mapBarObj.GetComponent<Slider> ();										//  map slider
 				map_slider.gameObject.SetActive (false);
 			}
 		} else {

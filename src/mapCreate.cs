@@ -194,7 +194,7 @@ public class mapCreate : MonoBehaviour {
 		GameObject gobj,setObj;
 		Vector3 pos;
 		Vector2 endpos;
-		Vector2 additon = new Vector2( 0f,0f );
+		Vector2 addition = new Vector2( 0f,0f );
 
 		float f_gap_x,f_gap_y,f_gap;
 		int tablenum;
@@ -220,14 +220,14 @@ public class mapCreate : MonoBehaviour {
 				f_gap = tab_float_gap[map_part_rand_num];
 				f_gap_x = Random.Range(-f_gap,f_gap);
 				f_gap_y = Random.Range(-f_gap,f_gap);
-				additon = new Vector2(f_gap_x,f_gap_y);
+				addition = new Vector2(f_gap_x,f_gap_y);
 			}
 			else
 			{
 				f_gap = tab_float_gap[map_part_rand_num];
 				f_gap_x = 0;
 				f_gap_y = Random.Range(-(f_gap*2),0);
-				additon = new Vector2(f_gap_x,f_gap_y);
+				addition = new Vector2(f_gap_x,f_gap_y);
 			}
 			break;
 		case MapNum.MUP:
@@ -245,13 +245,13 @@ public class mapCreate : MonoBehaviour {
 		// Beforeの次の位置＝次位置計算用のBeforeを、計算
 		BeforeAdd = endpos;
 
-		pos = new Vector3( NextPos.x + additon.x,NextPos.y + additon.y,5.0f);
+		pos = new Vector3( NextPos.x + addition.x,NextPos.y + addition.y,5.0f);
 		setObj = Instantiate(gobj, pos,Quaternion.identity) as GameObject;
 		setObj.transform.parent = this.transform;
 
 		// Only the y offset carries forward. With NextPos (100,0), offset (1.2,-0.5) and end
 		// (40,0), the piece sits at (101.2,-0.5) and the next at (140,-0.5).
-		NextPos += new Vector2( endpos.x,endpos.y + additon.y );
+		NextPos += new Vector2( endpos.x,endpos.y + addition.y );
 	}
 
 

@@ -10,7 +10,7 @@ public class turaraCtrl : MonoBehaviour {
 	public float ON_DIST;
 	public GameObject turaraPar;
 
-	private camVib cambivOBJ;
+	private camVib camvibOBJ;
 
 	private float dist;
 
@@ -25,7 +25,7 @@ public class turaraCtrl : MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
 		player = GameObject.FindWithTag("Player");
-		cambivOBJ = GameObject.Find("YureCam").GetComponent<camVib>();
+		camvibOBJ = GameObject.Find("YureCam").GetComponent<camVib>();
 
 		tsw = turaraSW.Init;
 		ground_flg = false;
@@ -95,7 +95,7 @@ public class turaraCtrl : MonoBehaviour {
 
 			GameObject explose = Instantiate (turaraPar, new Vector3 (posx,posy+1,-11),Quaternion.identity) as GameObject;
 			explose.transform.eulerAngles = new Vector3(307,264,2);
-			cambivOBJ.vibOn();
+			camvibOBJ.vibOn();
 			other.gameObject.SendMessage("HitAnimSet");
 			Destroy(this.gameObject);
 			
