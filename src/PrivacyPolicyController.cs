@@ -25,8 +25,7 @@ public class PrivacyPolicyController : MonoBehaviour {
 		// -1 means consent was never given. Only 1 counts as agreed.
 		int privacy = PlayerPrefs.GetInt("PrivacyPolicy", -1);
 		int result_version = PlayerPrefs.GetInt("result_version", 0);
-        // Three digits for each part of the version string. For example, "1.2.3" becomes 1002003.
-        int version = SoundManager.Instance.AppVersionGet().Split('.').Aggregate(0, (v, part) => v * 1000 + int.Parse(part));
+        int version = VersionNumber();
         MyDebug.Log("privacy: " + privacy);
         MyDebug.Log("result_version: " + result_version);
         MyDebug.Log("version: " + version);
@@ -76,11 +75,17 @@ public class PrivacyPolicyController : MonoBehaviour {
     {
         // Stores both consent and the version it was given for, so the panel stays closed until
         // the next version increase.
-        int version = SoundManager.Instance.AppVersionGet().Split('.').Aggregate(0, (v, part) => v * 1000 + int.Parse(part));
+        int version = VersionNumber();
 
 		PlayerPrefs.SetInt ("PrivacyPolicy", 1);
         PlayerPrefs.SetInt("result_version", version);
 		PlayerPrefs.Save();
+    }
+
+    // Three digits for each part of the version string. For example, "1.2.3" becomes 1002003.
+    private int VersionNumber()
+    {
+        return SoundManager.Instance.AppVersionGet().Split('.').Aggregate(0, (v, part) => v * 1000 + int.Parse(part));
     }
 
     /// <summary>
